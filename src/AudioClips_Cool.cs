@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+[System.Serializable]
+public class _AudioClip {
+	public int audioClip_ID;
+	public string audioClip_Name;
+	public AudioClip audioClip_audioClip;
+	public _AudioClip(int id  , string name , AudioClip audioClip){
+	
+		this.audioClip_ID = id;
+		this.audioClip_Name = name;
+		this.audioClip_audioClip = audioClip;
+	}
+}
+
+
+public class AudioClips_Cool<T> : SingleFramework<AudioClips_Cool<T>> {
+	
+	public Dictionary<string , _AudioClip> dicAudioClips = new Dictionary<string, _AudioClip>();
+	
+	public _AudioClip GetAudioClipByName(string IndexName){
+	
+		_AudioClip value;
+		dicAudioClips.TryGetValue(IndexName , out value);
+		return value;
+		
+	}
+}

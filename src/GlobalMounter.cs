@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class GlobalMounter : SingleFramework<GlobalMounter>
+{
+    public override void Init()
+    {
+        
+    }
+
+}

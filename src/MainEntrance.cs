@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class MainEntrance : SingleFramework<MainEntrance>
+{
+    public override void Init()
+    {
+        
+    }
+
+}

@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+[System.Serializable]
+public class _Prefab {
+	public int prefab_ID;
+	public string prefab_Name;
+	public GameObject prefab_GameObject;
+	public _Prefab(int id  , string name , GameObject prefab){
+	
+		this.prefab_ID = id;
+		this.prefab_Name = name;
+		this.prefab_GameObject = prefab;
+	}
+}
+
+
+public class Prefabs_Cool<T> : SingleFramework<Prefabs_Cool<T>> {
+
+	public Dictionary<string , _Prefab> dicPrefabs = new Dictionary<string, _Prefab>();
+
+	public _Prefab GetPrefabByName(string IndexName){
+
+		_Prefab value;
+		dicPrefabs.TryGetValue(IndexName , out value);
+		return value;
+	
+	}
+
+}
