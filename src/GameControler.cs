@@ -63,9 +63,9 @@ public class GameControler : SingleFramework<GameControler> {
     void CheckVersion()
     {
         //使用besthttp方法去取更新链接
-        new HTTPRequest(new Uri("http://203.0.113.10/update.html"), HTTPMethods.Get, (req, res) =>
+        new HTTPRequest(new Uri(GlobalVariable.URL), HTTPMethods.Get, (req, res) =>
         {
-            if (res.IsSuccess)
+            if (res != null && res.IsSuccess)
             {
                 string[] version_urls = res.DataAsText.Split(';');
                 string version = version_urls[0];

@@ -7,7 +7,7 @@ public class GlobalVariable
     {
         get { return "1.2"; }
     }
-    public const string URL = "http://203.0.113.10/update.html";
+    public static string URL = "http://203.0.113.10/update.html";
     public static int IndexOfPager
     {
         get
