@@ -105,8 +105,12 @@ public static class Program
             else if (g is TMP_Text) what = "tmp \"" + ((TMP_Text)g).text + "\"";
             else if (g is Image) what = "image " + (((Image)g).sprite != null ? ((Image)g).sprite.name : "-");
             else continue;
-            Console.WriteLine(Path(g.transform) + " " + what + " pos " + g.transform.localPosition + " scale " + Scale(g.transform.localScale));
+            Console.WriteLine(PathOf(g.transform) + " " + what + " pos " + g.transform.localPosition + " scale " + Scale(g.transform.localScale));
         }
+        foreach (var card in UnityEngine.Object.FindObjectsOfType<TrackableBehaviour>())
+            if (card.CurrentStatus == TrackableBehaviour.Status.TRACKED)
+                Console.WriteLine("card " + card.name + " at " + card.transform.position
+                    + (VuforiaARController.Instance.WorldCenter == card ? " world centre" : ""));
         foreach (var b in buffsPlayed) Console.WriteLine("buff " + b + " show");
         buffsPlayed.Clear();
         foreach (var src in UnityEngine.Object.FindObjectsOfType<AudioSource>())
@@ -124,7 +128,7 @@ public static class Program
         return string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", s.x, s.y, s.z);
     }
 
-    static string Path(Transform t)
+    static string PathOf(Transform t)
     {
         string p = t.name;
         for (var x = t.parent; x != null; x = x.parent) p = x.name + "/" + p;
