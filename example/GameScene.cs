@@ -182,7 +182,7 @@ public static class GameScene
     {
         pager.AddComponent<RectTransform>();
         var page = Ui<RectTransform>(pager.transform, "MainPage");
-        var top = Ui<RectTransform>(page, "TopPanel", 0, 300);
+        var top = Ui<Image>(page, "TopPanel", 0, 300).transform;
         var block = Ui<RectTransform>(top, "TopBlock");
         Ui<Text>(block, "Timer");
         block.gameObject.SetActive(false);
@@ -204,7 +204,7 @@ public static class GameScene
         Ui<Image>(info, "right", 500);
         info.gameObject.SetActive(false);
 
-        var container = Ui<RectTransform>(page, "Container", 1250, -300);
+        var container = Ui<Image>(page, "Container", 1250, -300).transform;
         foreach (var n in new[] { "switch", "1v1", "5v5", "info" })
         {
             var btn = Ui<Button>(container, n);

@@ -51,6 +51,7 @@ public static class Program
             try { Run(parts); }
             catch (Exception e) { Console.WriteLine("! " + e.Message); }
         }
+        foreach (var e in EngineHost.Exceptions) Console.Error.WriteLine("script exception: " + e);
         return 0;
     }
 

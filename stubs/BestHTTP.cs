@@ -52,6 +52,7 @@ namespace BestHTTP
                 EngineHost.Post(() => Finish(null));
                 return this;
             }
+            EngineHost.BeginWork();
             Task.Run(Download);
             return this;
         }
@@ -94,6 +95,7 @@ namespace BestHTTP
                 response = null;
             }
             EngineHost.Post(() => Finish(response));
+            EngineHost.EndWork();
         }
 
         void Finish(HTTPResponse response)
