@@ -2,7 +2,17 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-public abstract class BasePager<T>:MonoBehaviour,IExecOrder where T:BasePager<T>
+/// <summary>
+/// 所有页面共用的页面字典及历史记录
+/// </summary>
+public abstract class BasePager : MonoBehaviour
+{
+    public static Dictionary<string, BasePager> dicPagersALL = new Dictionary<string, BasePager>();
+    public static List<string> lstPagersHistory = new List<string>();
+    public abstract void Show();
+}
+
+public abstract class BasePager<T>:BasePager,IExecOrder where T:BasePager<T>
 {
     public bool isInitOnAwake;
     bool isInited;
@@ -49,9 +59,6 @@ public abstract class BasePager<T>:MonoBehaviour,IExecOrder where T:BasePager<T>
         }
     }
 
-
-    public static Dictionary<string, T> dicPagersALL = new Dictionary<string, T>();
-    public static List<string> lstPagersHistory = new List<string>();
 
     GameObject MainContainerPage; //具体页面的主容器 持有需要要的组件什么的
 
@@ -131,7 +138,7 @@ public abstract class BasePager<T>:MonoBehaviour,IExecOrder where T:BasePager<T>
             lstPagersHistory.Add(_pagerName);
         }
     }
-    public virtual void Show()
+    public override void Show()
     {
         GetInstance();
         if (MainContainerPage.activeSelf == false)

@@ -20,7 +20,8 @@ public class C_FindObjectsEX : SingleFramework<C_FindObjectsEX>
             UnityEngine.Object[] targetTs = UnityEngine.Object.FindObjectsOfType(types[i]);
             for (int j = 0; j < targetTs.Length; j++)
             {
-                lst.Add((MonoBehaviour)targetTs[j]);
+                if (!lst.Contains((MonoBehaviour)targetTs[j]))
+                    lst.Add((MonoBehaviour)targetTs[j]);
             }
         }
         return lst;

@@ -51,8 +51,6 @@ public class DelayExecute : SingleFramework<DelayExecute>
                 yield return new WaitForSeconds(circleTime);
             }
         }
-
-        StopCoroutine(coroutineCircle);
     }
 
     #endregion
@@ -138,8 +136,6 @@ public class DelayExecute : SingleFramework<DelayExecute>
         {
             actionWaitOver();
         }
-
-        StopCoroutine(coroutineDelayUntil);
     }
 
     #endregion

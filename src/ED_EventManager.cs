@@ -12,7 +12,7 @@ public class ED_EventManager : SingleFramework<ED_EventManager> {
 
         for (int i = 0; i < monoB.Count; i++)
         {
-            ED_IEventTrigger t = monoB[i].GetComponent<ED_IEventTrigger>();
+            ED_IEventTrigger t = (ED_IEventTrigger)monoB[i];
             if (dicC_MonoBehaviours.ContainsKey(t.ed_EventCodeEnum))
             {
                 dicC_MonoBehaviours[t.ed_EventCodeEnum].Add(t);
