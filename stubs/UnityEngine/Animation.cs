@@ -43,9 +43,7 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal string stateName;
-        internal float normalized;
         public bool IsName(string name) { return stateName == name; }
-        public float normalizedTime { get { return normalized; } }
     }
 
     public class Animator : Behaviour
@@ -60,7 +58,6 @@ namespace UnityEngine
         readonly HashSet<string> triggers = new HashSet<string>();
 
         public void SetTrigger(string name) { triggers.Add(name); }
-        public void ResetTrigger(string name) { triggers.Remove(name); }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = 0)
         {
@@ -73,11 +70,7 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             Ensure();
-            return new AnimatorStateInfo
-            {
-                stateName = current != null ? current.name : null,
-                normalized = current != null && current.length > 0 ? stateTime / current.length : 0
-            };
+            return new AnimatorStateInfo { stateName = current != null ? current.name : null };
         }
 
         void Ensure()

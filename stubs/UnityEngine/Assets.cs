@@ -130,7 +130,6 @@ namespace UnityEngine
         readonly Object[] assets;
         internal AssetBundleRequest(Object[] assets) { this.assets = assets; }
         public Object[] allAssets { get { return isDone ? assets : new Object[0]; } }
-        public Object asset { get { return allAssets.Length > 0 ? allAssets[0] : null; } }
     }
 
     /// <summary>file:// reads the file, http:// GETs (loopback only); done on a later frame.</summary>

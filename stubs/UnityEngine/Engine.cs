@@ -114,7 +114,6 @@ namespace UnityEngine
             Time.unscaledDeltaTime = dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.time += Time.deltaTime;
-            Time.unscaledTime += dt;
 
             var waitUntil = DateTime.UtcNow.AddSeconds(10);
             while (System.Threading.Volatile.Read(ref pendingWork) > 0 && DateTime.UtcNow < waitUntil)
@@ -242,7 +241,7 @@ namespace UnityEngine
     /// <summary>A running coroutine: an enumerator stack and what it waits for.</summary>
     public sealed class Coroutine : YieldInstruction
     {
-        readonly MonoBehaviour owner;
+        internal readonly MonoBehaviour owner;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         object wait;
         int waitFrame;
@@ -309,7 +308,6 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
-        public static float unscaledTime { get; internal set; }
         public static int frameCount { get; internal set; }
         public static float timeScale = 1f;
     }
@@ -318,12 +316,10 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1280;
         public static int height { get; private set; } = 720;
-        public static bool fullScreen { get; private set; }
         public static void SetResolution(int width, int height, bool fullscreen)
         {
             Screen.width = width;
             Screen.height = height;
-            fullScreen = fullscreen;
         }
     }
 

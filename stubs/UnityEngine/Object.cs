@@ -256,9 +256,10 @@ namespace UnityEngine
             return co;
         }
 
+        /// <summary>Stops a coroutine this behaviour started; null, or one started by another, is ignored.</summary>
         public void StopCoroutine(Coroutine routine)
         {
-            if (routine == null) return;
+            if (routine == null || routine.owner != this) return;
             routine.Stop();
         }
 
@@ -275,7 +276,7 @@ namespace UnityEngine
         }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform m_Parent;
         internal List<Transform> children = new List<Transform>();
@@ -286,9 +287,6 @@ namespace UnityEngine
         public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
-        public Transform root { get { return gameObject.RootObject().transform; } }
-        public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-        public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.children.IndexOf(this); }
 
         public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
         public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
@@ -340,7 +338,6 @@ namespace UnityEngine
         {
             m_LocalRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
         }
-        public void Rotate(Vector3 eulers) { m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers); }
         public void LookAt(Transform target) { LookAt(target.position); }
         public void LookAt(Vector3 worldPosition)
         {
@@ -429,11 +426,6 @@ namespace UnityEngine
         [SerializeField] Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
         public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
-        public Vector2 anchoredPosition
-        {
-            get { return new Vector2(localPosition.x, localPosition.y); }
-            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        }
         /// <summary>The rect in local space; anchors are taken as one point, so its size is sizeDelta.</summary>
         public Rect rect
         {

@@ -25,8 +25,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) { calls.Add(call); }
-        public void RemoveListener(UnityAction call) { calls.Remove(call); }
-        public void RemoveAllListeners() { calls.Clear(); }
         public void Invoke() { foreach (var c in calls.ToArray()) c(); }
     }
 
@@ -34,8 +32,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
-        public void RemoveAllListeners() { calls.Clear(); }
         public void Invoke(T0 arg0) { foreach (var c in calls.ToArray()) c(arg0); }
     }
 }
@@ -88,8 +84,6 @@ namespace UnityEngine.UI
     {
         List<UIVertex> stream = new List<UIVertex>();
 
-        public int currentVertCount { get { return stream.Count; } }
-        public void Clear() { stream.Clear(); }
 
         /// <summary>Adds a quad as two triangles: 0, 1, 2 and 2, 3, 0.</summary>
         public void AddUIVertexQuad(UIVertex[] verts)
