@@ -270,6 +270,8 @@ public class GameTests
         Assert.Contains("image page2", Line(s[1], "/MainPager/MainPage/InfoPage/page"));
         Assert.Contains("image page3", Line(s[2], "/MainPager/MainPage/InfoPage/page"));
         Assert.DoesNotContain("InfoPage", s[3]);
+        // The mode resets the fight and unpauses: the fallen h8 stands again and is fighting.
+        Assert.InRange(ScaleX(s[3], "h8"), 0.01f, 0.99f);
         var next = Play("tap " + Container + "info;screen", Unreachable, data);
         Assert.Contains("image page3", Line(next[0], "/MainPager/MainPage/InfoPage/page"));
     }
