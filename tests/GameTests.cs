@@ -245,6 +245,9 @@ public class GameTests
         foreach (var h in new[] { "h1", "h2", "h3", "h5", "h7" }) cmds += ";show " + h + " 0 0;wait 9;hide " + h;
         var s = Play(cmds + ";screen;tap " + Buttons + "PanelKonwModular/Panel/BtnKnow;screen");
         Assert.Contains("红色方胜利!!!", s[0]);
+        // Five heroes joined the left; h10, met again by each, counts once on the right.
+        Assert.Contains("tmp \"5\"", Line(s[0], "/MainPager/MainPage/TopPanel/tmp_leftNum"));
+        Assert.Contains("tmp \"1\"", Line(s[0], "/MainPager/MainPage/TopPanel/tmp_rightNum"));
         Assert.DoesNotContain("Timer", s[0]);
         Assert.Contains("tmp \"0\"", Line(s[1], "/MainPager/MainPage/TopPanel/tmp_leftNum"));
     }
