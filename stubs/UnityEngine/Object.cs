@@ -98,7 +98,6 @@ namespace UnityEngine
         public Transform transform { get { return m_Transform; } }
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return m_Active; } }
-        internal bool isAsset { get { return RootObject().m_IsAssetRoot; } }
         internal GameObject RootObject()
         {
             var t = m_Transform;
@@ -528,7 +527,7 @@ namespace UnityEngine
         {
             var go = new GameObject(src.name);
             go.tag = src.tag;
-            go.m_Active = parent == null || src.m_Active;
+            go.m_Active = src.m_Active;
             if (src.transform is RectTransform) go.transform.SwapToRect();
             go.transform.CopyFrom(src.transform);
             if (src.transform is RectTransform)
@@ -550,7 +549,6 @@ namespace UnityEngine
                 map[c] = nc;
             }
             foreach (var ch in src.transform.children) CopyTree(ch.gameObject, go.transform, map);
-            if (parent == null) go.m_Active = src.m_Active;
             return go;
         }
 
