@@ -27,9 +27,9 @@ public static class ShowTipViews
         var delay = Node("Panel", Module<TipDelayHideModular>(parent), false);
         delay.gameObject.AddComponent<CanvasGroup>();
         var tip = Add<CText>("Text", delay);
-        tip.fontSize = 28;
         tip.rectTransform.sizeDelta = new Vector2(560, tip.preferredHeight);
         tip.gameObject.AddComponent<ContentSizeFitter>();
+        tip.fontSize = 28;
         ((RectTransform)delay).sizeDelta = new Vector2(600, tip.preferredHeight + 40);
 
         // DebugModular > Panel > Log

@@ -68,6 +68,7 @@ public class AttachModel : MonoBehaviour {
         var tmp_add = SingleFramework<C_Pool>.Instance["tmp_add"].DePool().GetComponent<TextMeshPro>();
         tmp_add.transform._SetTransformInfo(transform.GetChild(2), 0, 1, 0);
         tmp_add.text = string.Empty;
+        tmp_add.color = new Color(tmp_add.color.r, tmp_add.color.g, tmp_add.color.b, 1);
         DOTween.ToAlpha(() => tmp_add.color, x => tmp_add.color = x, 0, 0.6f).SetEase(Ease.Linear).OnStart(() => {
             tmp_add.text = "+" + inValue;
             tmp_add.color = new Color(tmp_add.color.r, tmp_add.color.g, tmp_add.color.b, 1);

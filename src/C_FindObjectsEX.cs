@@ -39,7 +39,7 @@ public class C_FindObjectsEX : SingleFramework<C_FindObjectsEX>
         for (int i = 0; i < types.Count; i++)
         {
             UnityEngine.Object[] targetTs = UnityEngine.Object.FindObjectsOfType(types[i]);
-            lst.AddRange(targetTs.ToList());
+            lst.AddRange(targetTs.Where(t => !lst.Contains(t)));
         }
         return lst;
     }

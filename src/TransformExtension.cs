@@ -41,7 +41,7 @@ public static class TransformExtension {
 		// One ratio fills every axis, e.g. localPosRatio 2 gives local position (2, 2, 2).
 		transform.localPosition = Vector3.one * localPosRatio;
 		transform.localScale = Vector3.one * localScaleRatio;
-		transform.localEulerAngles = Vector3.zero * localRotationRatio;
+		transform.localEulerAngles = Vector3.one * localRotationRatio;
 	}
 
 	public static void _SetPositionX(this Transform transfrom,float positionX){

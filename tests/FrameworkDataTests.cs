@@ -161,7 +161,7 @@ public class FrameworkTransformTests
         Assert.Same(parent, t.parent);
         Fw.Near(Vector3.one * 2, t.localPosition);
         Fw.Near(Vector3.one * 3, t.localScale);
-        Fw.Near(Vector3.zero, t.localEulerAngles);
+        Fw.Near(Vector3.one * 5, t.localEulerAngles);
 
         t._SetPositionX(7);
         t._SetPositionY(-1);

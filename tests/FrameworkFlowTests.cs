@@ -384,7 +384,9 @@ public class FrameworkPipelineTests
         var root = new GameObject(Fw.U("marks"));
         var b = root.AddComponent<FwMarkB>();
         var found = C_FindObjectsEX.Instance.FindMonoBehavioursInterfaceOfT<IFwMark>();
+        var objects = C_FindObjectsEX.Instance.FindObjectsInterfaceOfT<IFwMark>();
         Fw.Destroy(root);
         Assert.Equal(new MonoBehaviour[] { b }, found);
+        Assert.Equal(new UnityEngine.Object[] { b }, objects);
     }
 }

@@ -207,6 +207,9 @@ public class GameTests
         Assert.Contains("pos (48.0", Line(suck[0], Buff("right", "restriction")));
         var hp = suck.Skip(1).Select(x => ScaleX(x, "h10")).ToArray();
         Assert.Contains(hp.Select((v, i) => v - hp.Take(i + 1).Min()), rise => rise > 0.02f);
+        // each heal shows its "+N", the second as well as the first
+        var shown = suck.Skip(1).Select(x => x.Contains("/h10/AttachModel/AddPos/tmp_add tmp \"+")).ToArray();
+        Assert.True(shown.Where((v, i) => v && (i == 0 || !shown[i - 1])).Count() >= 2);
     }
 
     [Fact]

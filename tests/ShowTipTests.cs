@@ -262,9 +262,11 @@ public class ShowTipDelayHideTests
         var text = (RectTransform)ShowTipScene.Obj(Panel + "/Text").transform;
         ShowTip.ShowDelayHideMessage("one line");
         float oneLine = panel.sizeDelta.y;
+        // 20 padding above and below the text
+        Assert.Equal(text.sizeDelta.y + 40, oneLine);
         ShowTip.ShowDelayHideMessage("one\ntwo\nthree");
         Assert.Equal(3 * ShowTipScene.Text(Panel + "/Text").fontSize, text.sizeDelta.y);
-        Assert.Equal(oneLine + 2 * ShowTipScene.Text(Panel + "/Text").fontSize, panel.sizeDelta.y);
+        Assert.Equal(text.sizeDelta.y + 40, panel.sizeDelta.y);
         ShowTip.ShowDelayHideMessage("one line again");
         Assert.Equal(oneLine, panel.sizeDelta.y);
         TestEngine.Run(3.5f);
