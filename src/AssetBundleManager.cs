@@ -60,7 +60,7 @@ public class AssetBundleManager : SingleFramework<AssetBundleManager>
 
         HTTPRequest req = new HTTPRequest(new Uri(serverListAddress), HTTPMethods.Get, false, true, (req_, res) =>
         {
-            if (res != null && !string.IsNullOrEmpty(res.DataAsText))
+            if (res != null && res.IsSuccess && !string.IsNullOrEmpty(res.DataAsText))
             {
                 this.lstAssetBundleItemInfo = JsonMapper.ToObject<List<AssetBundleItemInfo>>(res.DataAsText.ToString());
                 this.queuePathWaitingDownload = new Queue<string>();
@@ -102,6 +102,14 @@ public class AssetBundleManager : SingleFramework<AssetBundleManager>
                 this.NowOverDowLoadCounter = 0;
                 this.DownLoadUpdateResources_MoveNext();
             }
+            else
+            {
+                Debug.LogError("Update list download failed: " + serverListAddress);
+                if (this.dlt_DownloadUpdateALLOver != null)
+                {
+                    this.dlt_DownloadUpdateALLOver();
+                }
+            }
         });
         req.Send();
     }
@@ -131,6 +139,14 @@ public class AssetBundleManager : SingleFramework<AssetBundleManager>
             }
             var req = new HTTPRequest(new Uri(downloadURL), HTTPMethods.Get, false, true, (req_, res) =>
             {
+                if (res == null || !res.IsSuccess)
+                {
+                    //下载失败: 不写入文件也不保存更新列表, 结束本次更新
+                    Debug.LogError("Package download failed: " + packagePath);
+                    this.queuePathWaitingDownload.Clear();
+                    this.DownLoadUpdateResources_MoveNext();
+                    return;
+                }
                 byte[] bytes = res.Data;
 
                 //写入文件  
@@ -142,10 +158,11 @@ public class AssetBundleManager : SingleFramework<AssetBundleManager>
                 }
 
                 FileInfo file = new FileInfo(filePath);
-                Stream sw = file.Create();
-                sw.Write(bytes, 0, bytes.Length);
-                sw.Flush();
-                sw.Dispose();
+                using (Stream sw = file.Create())
+                {
+                    sw.Write(bytes, 0, bytes.Length);
+                    sw.Flush();
+                }
                 req_.Dispose();
                 res.Dispose();
 

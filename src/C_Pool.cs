@@ -206,6 +206,7 @@ public class C_Pool : SingleFramework<C_Pool>
                     // The directory and the name are joined with no separator, so the directory
                     // must end with "/". For example, "Units/" + "Orc" gives "Units/Orc".
                     poolItemInfo.Target = Resources.Load<GameObject>(poolItemInfo.ResourcesDirectory + poolItemInfo.TargetName);
+                    if (poolItemInfo.Target == null) throw new NullReferenceException();
                 }
                 catch
                 {
@@ -301,7 +302,7 @@ public class C_Pool : SingleFramework<C_Pool>
                     // The i-- keeps the index on the element that shifted into the removed slot.
                     poolItem.LstOffs.RemoveAt(i--);
                     GCNum++;
-                    if (GCNum == poolItem.poolItemInfo.OneShotGCNum)
+                    if (GCNum == poolItem.poolItemInfo.OneShotGCNum || poolItem.LstOffs.Count <= poolItem.poolItemInfo.StayNums)
                     {
                         break;
                     }

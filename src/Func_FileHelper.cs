@@ -31,7 +31,7 @@ public class Func_FileHelper {
 		{
 			bool isNeedAdd = true;
 			for (int j = 0; j < arrExcludeExtension.Length; j++) {
-				if (arrExcludeExtension[j] != string.Empty && (Path.GetExtension(singleFiles[i]) == "."+arrExcludeExtension[j].ToLower())) {
+				if (arrExcludeExtension[j] != string.Empty && (Path.GetExtension(singleFiles[i]).ToLower() == "."+arrExcludeExtension[j].ToLower())) {
 					isNeedAdd = false;
 					break;
 				}
@@ -193,7 +193,7 @@ public class Func_FileHelper {
 	{
 		// For example, "C:/Proj/Assets/Tex/a.png" gives "Assets/Tex/a.png". A path without
 		// "Assets" is returned unchanged.
-		string[] deal = filePath.Split(new string[] { "Assets" }, StringSplitOptions.RemoveEmptyEntries);
+		string[] deal = filePath.Split(new string[] { "Assets" }, 2, StringSplitOptions.None);
 		if (deal.Length > 1)
 		{
 			return "Assets" + deal[1];
@@ -208,7 +208,7 @@ public class Func_FileHelper {
 		if (!File.Exists (path)) {
 			return string.Empty;
 		}
-		return File.ReadAllText (path);
+		return File.ReadAllText (path, encoding);
 	}
 
 	public static void WriteToPersistentDataPath(string content, string path, FileMode fileMode, Encoding encoding) {

@@ -36,15 +36,21 @@ public class LoadAssetBundle : SingleFramework<LoadAssetBundle>
     {
         AssetBundle bundle = AssetBundle.LoadFromFile(GeneralVariable.PersistentDataPathFile + GeneralVariable.buildPathDir + packName);
         T pre = null;
-        if (isInstantiate)
+        try
         {
-            pre = UnityEngine.Object.Instantiate(bundle.LoadAsset<T>(assetName.ToLower()));
+            if (isInstantiate)
+            {
+                pre = UnityEngine.Object.Instantiate(bundle.LoadAsset<T>(assetName.ToLower()));
+            }
+            else
+            {
+                pre = bundle.LoadAsset<T>(assetName.ToLower());
+            }
         }
-        else
+        finally
         {
-            pre = bundle.LoadAsset<T>(assetName.ToLower());
+            bundle.Unload(isUnload);
         }
-        bundle.Unload(isUnload);
         return pre;
     }
 
@@ -70,7 +76,7 @@ public class LoadAssetBundle : SingleFramework<LoadAssetBundle>
     /// </summary>
     public string GetAssetPackageFullPathWithPackageName(string PackageName)
     {
-        PackageName = "/" + PackageName;
+        PackageName = "/" + PackageName.ToLower();
         for (int i = 0; i < lstAssetBundleItemInfos.Count; i++)
         {
             if (lstAssetBundleItemInfos[i].path.ToLower().IndexOf(PackageName) != -1)
@@ -98,7 +104,7 @@ public class LoadAssetBundle : SingleFramework<LoadAssetBundle>
     /// </summary>
     public string GetAssetPackageFullPathWithObjectName(string ObjectName)
     {
-        ObjectName = "|" + ObjectName + "|";
+        ObjectName = "|" + ObjectName.ToLower() + "|";
         for (int i = 0; i < lstAssetBundleItemInfos.Count; i++)
         {
             if (("|" + lstAssetBundleItemInfos[i].items.ToLower() + "|").IndexOf(ObjectName) != -1)

@@ -45,5 +45,10 @@ public class Sample_Cool : Sprites_Cool<Sample_Cool>
                 ShowTip.ShowPanelMessage_Text("error:" + ex.Message, null, "提示信息", "我知道了");
             }
         }
+        else
+        {
+            ShowTip.ShowPanelMessage_Text("error:" + www.error, null, "提示信息", "我知道了");
+            this.coroutineInfo.coroutineState = CoroutineState.Over;
+        }
     }
 }

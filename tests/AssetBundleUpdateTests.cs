@@ -111,6 +111,20 @@ public class AssetBundleUpdateTests : IDisposable
         Assert.DoesNotContain(server.Requests, r => r.Contains("evil"));
     }
 
+    [Fact]
+    public void AFailedDownloadSavesNothingAndEndsTheUpdate()
+    {
+        var list = ServerList();
+        File.Delete(serverDir + list[1].path);
+        Run();
+        Assert.Equal(new[] { list[0].path }, downloaded);
+        Assert.False(File.Exists(persistent + list[1].path));
+        Assert.False(File.Exists(persistent + "/ABS/updatelist.json"));
+        File.Delete(Path.Combine(serverDir, "ABS", "updatelist.json"));
+        Run();
+        Assert.Empty(downloaded);
+    }
+
     /// <summary>Runs CheckUpdateList until its all-over callback, in frames, while the HTTP runs on its task.</summary>
     void Run()
     {

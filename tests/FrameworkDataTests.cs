@@ -95,7 +95,7 @@ public class FrameworkFileTests : IDisposable
     {
         Assert.Equal("Assets/Tex/a.png", Func_FileHelper.GetRelativePath("/p/Proj/Assets/Tex/a.png", "Assets"));
         Assert.ThrowsAny<ArgumentOutOfRangeException>(() => Func_FileHelper.GetRelativePath("/p/x.png", "Assets"));
-        Assert.Equal("Assets/Tex/a.png", Func_FileHelper.DealFilePath2Assets("C:/Proj/Assets/Tex/a.png"));
+        Assert.Equal("Assets/Tex/Assets/a.png", Func_FileHelper.DealFilePath2Assets("C:/Proj/Assets/Tex/Assets/a.png"));
         Assert.Equal("Assets/Tex/a.png", Func_FileHelper.DealFilePath2Assets("Assets/Tex/a.png"));
         Assert.Equal("/p/x.png", Func_FileHelper.DealFilePath2Assets("/p/x.png"));
     }

@@ -237,9 +237,9 @@ public class FrameworkBundleTests
                 "[{\"path\":\"/ABS/units/heroes\",\"items\":\"Orc|Goblin\"},{\"path\":\"/ABS/uis\",\"items\":\"btn_ok|bg_main\"}]");
             Abs(dir, "units/heroes", "Orc", "Goblin");
             var lab = LoadAssetBundle.Instance;
-            Assert.Equal("/ABS/units/heroes", lab.GetAssetPackageFullPathWithPackageName("heroes"));
+            Assert.Equal("/ABS/units/heroes", lab.GetAssetPackageFullPathWithPackageName("Heroes"));
             Assert.Equal("/ABS/units/", lab.GetAssetPackageWithOutMePathWithPackageName("heroes"));
-            Assert.Equal("/ABS/uis", lab.GetAssetPackageFullPathWithObjectName("bg_main"));
+            Assert.Equal("/ABS/uis", lab.GetAssetPackageFullPathWithObjectName("BG_Main"));
             Assert.Equal("/ABS/", lab.GetAssetPackageWithOutMePathWithObjectName("btn_ok"));
             Assert.Equal("", lab.GetAssetPackageFullPathWithObjectName("gob"));
             Assert.Equal("", lab.GetAssetPackageWithOutMePathWithPackageName("nothing"));
@@ -270,6 +270,14 @@ public class FrameworkAsyncLoadTests
         Assert.Null(cache.GetSpriteByName("nothing"));
         TestEngine.Run(0.5f);
         Assert.Equal(1, over);
+
+        // a failed load shows its error and is over as well
+        ShowTipScene.Load();
+        EngineHost.SetPaths(TestEngine.ResourcesRoot, TestEngine.NewDir("none"), TestEngine.Persistent);
+        cache.Init();
+        Assert.True(TestEngine.RunUntil(() => over > 1, 2));
+        TestEngine.EnsurePaths();
+        Assert.StartsWith("error:", ShowTipScene.Text("PanelKonwModular/Panel/Content").text);
     }
 
     [Fact]
