@@ -115,7 +115,7 @@ public abstract class BasePager<T>:BasePager,IExecOrder where T:BasePager<T>
         if (lstPagersHistory.Count >= 2)
         {
             var tmpName = lstPagersHistory[lstPagersHistory.Count - 2];
-            lstPagersHistory.RemoveAt(lstPagersHistory.Count - 2);
+            lstPagersHistory.RemoveAt(lstPagersHistory.Count - 1);
             Hide();
             if (dicPagersALL.ContainsKey(tmpName))
             {
@@ -128,7 +128,7 @@ public abstract class BasePager<T>:BasePager,IExecOrder where T:BasePager<T>
     {
         if (lstPagersHistory.Count > 0)
         {
-            if (lstPagersHistory[0] != _pagerName)
+            if (lstPagersHistory[lstPagersHistory.Count - 1] != _pagerName)
             {
                 lstPagersHistory.Add(_pagerName);
             }

@@ -102,6 +102,7 @@ public class C_Gradient : BaseMeshEffect
         }
     
 
+        vertexHelper.Clear();
         vertexHelper.AddUIVertexTriangleStream(verts);
     }
 

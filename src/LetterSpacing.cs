@@ -145,6 +145,7 @@ public class LetterSpacing : BaseMeshEffect
             } //for
         } //for
 
+        vertexHelper.Clear();
         vertexHelper.AddUIVertexTriangleStream(vertexList);
     } //ModifyMesh
 } //LetterSpacing

@@ -44,10 +44,14 @@ public abstract class SingleFramework<T> : MonoBehaviour,IExecOrder where T : Si
         {
             GameObject obj = new GameObject(tname);
             instance = obj.AddComponent<T>();
-            // The check runs after the component is created, so the new GameObject stays in the
-            // scene when the exception is thrown.
+            // The check runs after the component is created, so the new GameObject is destroyed
+            // and the cache cleared before the exception is thrown: every later call throws too.
             if (instance.isNeedPrefab)
+            {
+                DestroyImmediate(obj);
+                instance = null;
                 throw new System.Exception("不存在名为" + typeof(T).Name + "的预制");
+            }
         }
         else if (t_array.Length > 1)
         {

@@ -20,6 +20,7 @@ public class TipDelayHideModular : SingleFramework<TipDelayHideModular>
     {
         _rect_TipDelayHide_Modular.gameObject.SetActive(true);
         _CText_TipTxt_DelayHide.text = content;
+        canvasGroupDelayHide.DOKill();
         canvasGroupDelayHide.alpha = 1;
         canvasGroupDelayHide.DOFade(0, defaultDelayTime).SetEase(Ease.InCubic).OnComplete(() => {
             _rect_TipDelayHide_Modular.gameObject.SetActive(false);

@@ -84,13 +84,13 @@ public class WaitingModular : SingleFramework<WaitingModular>
             if (LstWaitingItems[i].waitingPipeline.Equals(_waitingPipeline))
             {
                 var item = LstWaitingItems[i];
-                if (item.actionWaitedEnd != null) { item.actionWaitedEnd(); item.actionWaitedEnd = null; item.actionWaitedTimeOut = null; }
                 LstWaitingItems.RemoveAt(i);
                 if (LstWaitingItems.Count == 0)
                 {                    
                     _gameobj_Waiting_Modular.gameObject.SetActive(false);
                     StopCoroutine(WaitingCoroutine);
                 }
+                if (item.actionWaitedEnd != null) { item.actionWaitedEnd(); item.actionWaitedEnd = null; item.actionWaitedTimeOut = null; }
                 break;
             }
         }
@@ -99,19 +99,20 @@ public class WaitingModular : SingleFramework<WaitingModular>
     public void EndWaitingALL()
     {
 
-        for (int i = 0; i < LstWaitingItems.Count; i++)
-        {
-
-            var item = LstWaitingItems[i];
-            if (item.actionWaitedEnd != null) { item.actionWaitedEnd(); item.actionWaitedEnd = null; item.actionWaitedTimeOut = null; }
-
-        }
-
+        var items = LstWaitingItems.ToArray();
         LstWaitingItems.Clear();
         _gameobj_Waiting_Modular.gameObject.SetActive(false);
         if (WaitingCoroutine != null)
         {
             StopCoroutine(WaitingCoroutine);
+        }
+
+        for (int i = 0; i < items.Length; i++)
+        {
+
+            var item = items[i];
+            if (item.actionWaitedEnd != null) { item.actionWaitedEnd(); item.actionWaitedEnd = null; item.actionWaitedTimeOut = null; }
+
         }
     }
     bool ExistInLst(int pipelineNum)
@@ -140,14 +141,13 @@ public class WaitingModular : SingleFramework<WaitingModular>
                 if (LstWaitingItems[i].waitingTimeOut > 0 && timeCounter >= LstWaitingItems[i].waitingTimeOut)
                 {
                     var item = LstWaitingItems[i];
-                    if (item.actionWaitedTimeOut != null) { item.actionWaitedTimeOut(); item.actionWaitedTimeOut = null; item.actionWaitedEnd = null; }
-
                     LstWaitingItems.RemoveAt(i--);
                     if (LstWaitingItems.Count == 0)
                     {
                         _gameobj_Waiting_Modular.gameObject.SetActive(false);
                         StopCoroutine(WaitingCoroutine);
                     }
+                    if (item.actionWaitedTimeOut != null) { item.actionWaitedTimeOut(); item.actionWaitedTimeOut = null; item.actionWaitedEnd = null; }
                 }
             }
         }

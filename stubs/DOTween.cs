@@ -1,6 +1,6 @@
 // Stand-in for DOTween (DG.Tweening): the tween shortcuts the scripts call (DOFade, DOLocalMoveX/Y,
-// DOMove, DORotate, DOScale, DOScaleX, DOTween.ToAlpha), SetEase, SetDelay, OnStart, OnComplete and
-// Kill. Tweens advance once a frame, after the scripts' Updates, by the frame's scaled deltaTime. A
+// DOMove, DORotate, DOScale, DOScaleX, DOTween.ToAlpha), SetEase, SetDelay, OnStart, OnComplete,
+// Kill and DOKill. Tweens advance once a frame, after the scripts' Updates, by the frame's scaled deltaTime. A
 // tween reads its start value when it starts (its first update after its delay). As in DOTween's
 // safe mode, a tween whose target is missing or destroyed, or whose getter/setter throws, is dropped
 // quietly. A tween with no SetEase uses DOTween's default ease, OutQuad.
@@ -54,7 +54,7 @@ namespace DG.Tweening
 
     public class Tweener : Tween
     {
-        readonly UnityEngine.Object target;
+        internal readonly UnityEngine.Object target;
         readonly bool hasTarget;
         readonly float duration;
         readonly Func<object> read;
@@ -135,6 +135,15 @@ namespace DG.Tweening
             tweens.Add(t);
         }
 
+        /// <summary>Kills every live tween of the target; the count killed.</summary>
+        internal static int Kill(UnityEngine.Object target, bool complete)
+        {
+            int n = 0;
+            foreach (var t in tweens.ToArray())
+                if (t.active && t is Tweener && ((Tweener)t).target == target) { t.Kill(complete); n++; }
+            return n;
+        }
+
         static void Update()
         {
             float dt = Time.deltaTime;
@@ -186,6 +195,11 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
+        public static int DOKill(this Component target, bool complete = false)
+        {
+            return TweenManager.Kill(target, complete);
+        }
+
         static Tweener Make(UnityEngine.Object target, float duration, Func<object> read, Action<object, float> write)
         {
             return new Tweener(target, true, duration, read, write);

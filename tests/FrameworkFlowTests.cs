@@ -168,6 +168,7 @@ abstract class FwPager<T> : BasePager<T> where T : BasePager<T>
 class FwHomePager : FwPager<FwHomePager> { }
 class FwMenuPager : FwPager<FwMenuPager> { }
 class FwShopPager : FwPager<FwShopPager> { }
+class FwBagPager : FwPager<FwBagPager> { }
 class FwBadNamePager : FwPager<FwBadNamePager> { }
 class FwTwoKidsPager : FwPager<FwTwoKidsPager> { }
 class FwBadKidPager : FwPager<FwBadKidPager> { }
@@ -219,8 +220,9 @@ public class FrameworkSingletonTests
         root.SetActive(true);
         Assert.Contains("FwTwinSingle", Assert.Throws<Exception>(() => FwTwinSingle.Instance).Message);
         Assert.Contains("FwPrefabSingle", Assert.Throws<Exception>(() => FwPrefabSingle.Instance).Message);
-        Assert.NotNull(GameObject.Find("FwPrefabSingle"));
-        Fw.Destroy(root, GameObject.Find("FwPrefabSingle"));
+        Assert.Null(GameObject.Find("FwPrefabSingle"));
+        Assert.Throws<Exception>(() => FwPrefabSingle.Instance);
+        Fw.Destroy(root);
     }
 
     [Fact]
@@ -244,9 +246,14 @@ public class FrameworkSingletonTests
     {
         var menu = Page<FwMenuPager>("FwMenuPager", "FwMenuPage");
         var shop = Page<FwShopPager>("FwShopPager", "FwShopPage");
+        var bag = Page<FwBagPager>("FwBagPager", "FwBagPage");
         menu.Show();
         menu.Hide();
         shop.Show();
+        shop.Hide();
+        bag.Show();
+        bag.Back2LastPager();
+        Assert.True(shop.isActive);
         shop.Back2LastPager();
         Assert.False(shop.isActive);
         Assert.True(menu.isActive);

@@ -66,6 +66,7 @@ public class FrameworkUiTests
         {
             gradient.SetBaseInfo(Red, Blue, dir);
             text.SetVerticesDirty();
+            Assert.Equal(12, text.meshVertices.Count);
             for (int i = 0; i < 12; i++)
             {
                 var p = text.meshVertices[i].position;

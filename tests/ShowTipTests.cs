@@ -77,13 +77,19 @@ public class ShowTipWaitingTests
         ShowTip.EndWaiting(2);
         Assert.Equal(1, endC);
         Assert.False(ShowTipScene.Obj(Panel).activeSelf);
+
+        // an end callback that starts the next wait on the same id
+        ShowTip.StartWaiting("A", () => ShowTip.StartWaiting("D", null, 1), 1);
+        ShowTip.EndWaiting(1);
+        Assert.True(ShowTipScene.Obj(Panel).activeSelf);
+        Assert.Equal("D", ShowTipScene.Text(Panel + "/Box/Content").text);
     }
 
     [Fact]
     public void TimeoutsCountFromEachStartAndCallTheTimeoutOnly()
     {
         int end = 0, outA = 0, outB = 0;
-        ShowTip.StartWaitingWithTimeOut("A", 1f, () => end++, () => outA++, 3);
+        ShowTip.StartWaitingWithTimeOut("A", 1f, () => end++, () => { outA++; ShowTip.EndWaiting(3); }, 3);
         TestEngine.Run(0.6f);
         ShowTip.StartWaitingWithTimeOut("B", 1f, () => end++, () => outB++, 4);
         TestEngine.Run(0.2f);
@@ -253,6 +259,12 @@ public class ShowTipDelayHideTests
         Assert.InRange(group.alpha, 0.01f, 0.99f);
         TestEngine.Run(0.6f);
         Assert.False(ShowTipScene.Obj(Panel).activeSelf);
+        // a second message before the first has faded: the first fade no longer hides it
+        ShowTip.ShowDelayHideMessage("一", 1f);
+        TestEngine.Run(0.5f);
+        ShowTip.ShowDelayHideMessage("二", 1f);
+        TestEngine.Run(0.7f);
+        Assert.True(ShowTipScene.Obj(Panel).activeSelf);
     }
 
     [Fact]

@@ -165,29 +165,31 @@ namespace UnityEngine
         {
             var items = destroyQueue.ToArray();
             destroyQueue.Clear();
-            foreach (var o in items)
+            foreach (var o in items) DestroyNow(o);
+        }
+
+        internal static void DestroyNow(Object o)
+        {
+            if (o == null) return;
+            var go = o as GameObject;
+            if (go != null)
             {
-                if (o == null) continue;
-                var go = o as GameObject;
-                if (go != null)
-                {
-                    if (go.activeInHierarchy) Lifecycle.Deactivate(go, true);
-                    if (go.transform.m_Parent != null) go.transform.m_Parent.children.Remove(go.transform);
-                    roots.Remove(go);
-                    MarkDestroyed(go);
-                    continue;
-                }
-                var c = o as Component;
-                if (c != null && !(c is Transform))
-                {
-                    var b = c as Behaviour;
-                    if (b != null && b.awoken && b.enabled && c.gameObject.activeInHierarchy) Lifecycle.Send(c, "OnDisable");
-                    if (c is MonoBehaviour) ((MonoBehaviour)c).StopAllCoroutines();
-                    Lifecycle.Send(c, "OnDestroy");
-                    c.gameObject.components.Remove(c);
-                }
-                o.m_Destroyed = true;
+                if (go.activeInHierarchy) Lifecycle.Deactivate(go, true);
+                if (go.transform.m_Parent != null) go.transform.m_Parent.children.Remove(go.transform);
+                roots.Remove(go);
+                MarkDestroyed(go);
+                return;
             }
+            var c = o as Component;
+            if (c != null && !(c is Transform))
+            {
+                var b = c as Behaviour;
+                if (b != null && b.awoken && b.enabled && c.gameObject.activeInHierarchy) Lifecycle.Send(c, "OnDisable");
+                if (c is MonoBehaviour) ((MonoBehaviour)c).StopAllCoroutines();
+                Lifecycle.Send(c, "OnDestroy");
+                c.gameObject.components.Remove(c);
+            }
+            o.m_Destroyed = true;
         }
 
         static void MarkDestroyed(GameObject go)

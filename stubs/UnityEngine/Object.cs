@@ -1,7 +1,7 @@
 // Stand-in for Unity's UnityEngine object model: Object, GameObject, Component, Behaviour,
 // MonoBehaviour, Transform and RectTransform, with Unity's lifecycle messages (Awake, OnEnable,
 // Start, Update, LateUpdate, OnDisable, OnApplicationPause) found by name, Instantiate with
-// references remapped into the clone, and Destroy at the end of the frame.
+// references remapped into the clone, Destroy at the end of the frame and DestroyImmediate at once.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -50,6 +50,8 @@ namespace UnityEngine
         {
             if (obj != null) EngineHost.destroyQueue.Add(obj);
         }
+
+        public static void DestroyImmediate(Object obj) { EngineHost.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target) { }
 

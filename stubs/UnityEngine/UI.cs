@@ -98,10 +98,13 @@ namespace UnityEngine.UI
             output.AddRange(stream);
         }
 
+        /// <summary>Appends the triangles, as Unity does; a mesh effect clears the helper first.</summary>
         public void AddUIVertexTriangleStream(List<UIVertex> verts)
         {
-            stream = new List<UIVertex>(verts);
+            stream.AddRange(verts);
         }
+
+        public void Clear() { stream.Clear(); }
     }
 
     public abstract class Graphic : UIBehaviour
