@@ -38,7 +38,7 @@ public class AnimationEvents : MonoBehaviour {
                 effectObj.transform.LookAt(selfAI.enemyAI.sufpos);
                 effectObj.transform.DOMove(selfAI.enemyAI.sufpos.position, 0.3f).OnComplete(()=> {
                     C_Pool.ReturnPool(effectObj);
-                    if (effect.suf_prefabname != "0") {
+                    if (effect.suf_prefabname != "0" && selfAI.enemyAI != null) {
                         var effect_suf1 = SingleFramework<JsonDatas>.Instance.dicEffects[int.Parse(effect.suf_prefabname)];
                         var effectObj_suf1 = SingleFramework<C_Pool>.Instance[effect.suf_prefabname].DePool();
                         effectObj_suf1.GetComponentInChildren<ParticleSystem>().Play(true);
@@ -60,9 +60,9 @@ public class AnimationEvents : MonoBehaviour {
                 effectObj.transform.LookAt(selfAI.enemyAI.sufpos);
                 effectObj.GetComponentInChildren<ParticleSystem>().Play(true);
                 coroutine = StartCoroutine(ShowHurt(effect));
-                SingleFramework<AudioControl>.Instance.Switch_Common_Audio(effect.suf_prefabname);
+                SingleFramework<AudioControl>.Instance.Switch_Common_Audio(val.ToString());
             }
-        } catch { }
+        } catch (Exception e) { Debug.LogException(e); }
     }
 
     IEnumerator ShowHurt(Effect effect) {

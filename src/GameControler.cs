@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using BestHTTP;
 using UnityEngine.UI;
 
@@ -71,7 +72,7 @@ public class GameControler : SingleFramework<GameControler> {
                 string version = version_urls[0];
                 string androidlink = version_urls[1];
                 string iosLink = version_urls[2];
-                if (Convert.ToSingle(version) > Convert.ToSingle(GlobalVariable.SAVEVERSION))
+                if (Convert.ToSingle(version, CultureInfo.InvariantCulture) > Convert.ToSingle(GlobalVariable.SAVEVERSION, CultureInfo.InvariantCulture))
                 {
                     ShowTip.ShowPanelMessage_Result("Android当前版本:" + GlobalVariable.SAVEVERSION + "  检测到新版本:" + version+ "\r\n需要更新...", () =>
                     {

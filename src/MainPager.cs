@@ -327,20 +327,20 @@ public class MainPager : BasePager<MainPager>
 
     public void ResetLeftBuffer()
     {
-        _Image_l_cs.transform.DOLocalMoveX(-300, .32f).SetEase(Ease.OutQuint); //I_left_crossDomain
-        _Image_l_xj.transform.DOLocalMoveX(-300, .32f).SetEase(Ease.OutQuint); //I_left_power
-        _Image_l_ec.transform.DOLocalMoveX(-300, .32f).SetEase(Ease.OutQuint); //I_left_doubleHealth
-        _Image_l_sx.transform.DOLocalMoveX(-300, .32f).SetEase(Ease.OutQuint); //I_left_restriction
-        _Image_l_yq.transform.DOLocalMoveX(-300, .32f).SetEase(Ease.OutQuint); //I_left_doubledamage
+        _Image_l_cs.transform.DOKill(); _Image_l_cs.transform.DOLocalMoveX(-300, .32f).SetEase(Ease.OutQuint); //I_left_crossDomain
+        _Image_l_xj.transform.DOKill(); _Image_l_xj.transform.DOLocalMoveX(-300, .32f).SetEase(Ease.OutQuint); //I_left_power
+        _Image_l_ec.transform.DOKill(); _Image_l_ec.transform.DOLocalMoveX(-300, .32f).SetEase(Ease.OutQuint); //I_left_doubleHealth
+        _Image_l_sx.transform.DOKill(); _Image_l_sx.transform.DOLocalMoveX(-300, .32f).SetEase(Ease.OutQuint); //I_left_restriction
+        _Image_l_yq.transform.DOKill(); _Image_l_yq.transform.DOLocalMoveX(-300, .32f).SetEase(Ease.OutQuint); //I_left_doubledamage
     }
 
     public void ResetRightBuffer()
     {
-        _Image_r_cs.transform.DOLocalMoveX(300, .32f).SetEase(Ease.OutQuint); //I_left_crossDomain
-        _Image_r_xj.transform.DOLocalMoveX(300, .32f).SetEase(Ease.OutQuint); //I_left_power
-        _Image_r_ec.transform.DOLocalMoveX(300, .32f).SetEase(Ease.OutQuint); //I_left_doubleHealth
-        _Image_r_sx.transform.DOLocalMoveX(300, .32f).SetEase(Ease.OutQuint); //I_left_restriction
-        _Image_r_yq.transform.DOLocalMoveX(300, .32f).SetEase(Ease.OutQuint); //I_left_doubledamage
+        _Image_r_cs.transform.DOKill(); _Image_r_cs.transform.DOLocalMoveX(300, .32f).SetEase(Ease.OutQuint); //I_left_crossDomain
+        _Image_r_xj.transform.DOKill(); _Image_r_xj.transform.DOLocalMoveX(300, .32f).SetEase(Ease.OutQuint); //I_left_power
+        _Image_r_ec.transform.DOKill(); _Image_r_ec.transform.DOLocalMoveX(300, .32f).SetEase(Ease.OutQuint); //I_left_doubleHealth
+        _Image_r_sx.transform.DOKill(); _Image_r_sx.transform.DOLocalMoveX(300, .32f).SetEase(Ease.OutQuint); //I_left_restriction
+        _Image_r_yq.transform.DOKill(); _Image_r_yq.transform.DOLocalMoveX(300, .32f).SetEase(Ease.OutQuint); //I_left_doubledamage
     }
     #endregion
 
@@ -377,6 +377,10 @@ public class MainPager : BasePager<MainPager>
         #endregion
 
         topBlock.gameObject.SetActive(false);
+        if (TimeoutCallBack != null)
+        {
+            TimeoutCallBack();
+        }
     }
     #endregion
 

@@ -204,6 +204,7 @@ public class MyAI : MonoBehaviour {
 
 
                             FindedEnemy(item.Value.selfAI);
+                            break;
 
                             //旋转模块放到了     update里
                         }

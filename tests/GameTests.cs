@@ -154,11 +154,11 @@ public class GameTests
     public void Attacks_SpawnEffectsPlaySoundsAndShowDamage()
     {
 
-        // h1 strikes with a burst (type 1), h4 with a beam (type 4) whose sound is its suffix effect's.
+        // h1 strikes with a burst (type 1), h4 with a beam (type 4), each with its own sound.
         var s = Play("show h1 0 0;show h4 1 0" + Frames(30));
         var all = string.Join("", s);
         Assert.Contains("sound common 101", all);
-        Assert.Contains("sound common 105", all);
+        Assert.Contains("sound common 104", all);
         Assert.Matches(@"/h1/AttachModel/SubPos/tmp_sub tmp ""-\d+""", all);
         Assert.InRange(ScaleX(s[29], "h1"), 0.01f, 0.99f);
         Assert.InRange(ScaleX(s[29], "h4"), 0.01f, 0.99f);
