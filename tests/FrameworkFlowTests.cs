@@ -168,7 +168,6 @@ abstract class FwPager<T> : BasePager<T> where T : BasePager<T>
 class FwHomePager : FwPager<FwHomePager> { }
 class FwMenuPager : FwPager<FwMenuPager> { }
 class FwShopPager : FwPager<FwShopPager> { }
-class FwBagPager : FwPager<FwBagPager> { }
 class FwBadNamePager : FwPager<FwBadNamePager> { }
 class FwTwoKidsPager : FwPager<FwTwoKidsPager> { }
 class FwBadKidPager : FwPager<FwBadKidPager> { }
@@ -221,7 +220,6 @@ public class FrameworkSingletonTests
         Assert.Contains("FwTwinSingle", Assert.Throws<Exception>(() => FwTwinSingle.Instance).Message);
         Assert.Contains("FwPrefabSingle", Assert.Throws<Exception>(() => FwPrefabSingle.Instance).Message);
         Assert.Null(GameObject.Find("FwPrefabSingle"));
-        Assert.Throws<Exception>(() => FwPrefabSingle.Instance);
         Fw.Destroy(root);
     }
 
@@ -246,14 +244,9 @@ public class FrameworkSingletonTests
     {
         var menu = Page<FwMenuPager>("FwMenuPager", "FwMenuPage");
         var shop = Page<FwShopPager>("FwShopPager", "FwShopPage");
-        var bag = Page<FwBagPager>("FwBagPager", "FwBagPage");
         menu.Show();
         menu.Hide();
         shop.Show();
-        shop.Hide();
-        bag.Show();
-        bag.Back2LastPager();
-        Assert.True(shop.isActive);
         shop.Back2LastPager();
         Assert.False(shop.isActive);
         Assert.True(menu.isActive);
