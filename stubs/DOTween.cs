@@ -1,9 +1,9 @@
 // Stand-in for DOTween (DG.Tweening): the tween shortcuts the scripts call (DOFade, DOLocalMoveX/Y,
 // DOMove, DORotate, DOScale, DOScaleX, DOTween.ToAlpha), SetEase, SetDelay, OnStart, OnComplete,
-// Kill and DOKill. Tweens advance once a frame, after the scripts' Updates, by the frame's scaled deltaTime. A
-// tween reads its start value when it starts (its first update after its delay). As in DOTween's
-// safe mode, a tween whose target is missing or destroyed, or whose getter/setter throws, is dropped
-// quietly. A tween with no SetEase uses DOTween's default ease, OutQuad.
+// Kill and DOKill. Tweens advance once a frame, after the scripts' Updates, by the frame's scaled
+// deltaTime. A tween reads its start value when it starts (its first update after its delay). As in
+// DOTween's safe mode, a tween whose target is missing or destroyed, or whose getter/setter throws,
+// is dropped quietly. A tween with no SetEase uses DOTween's default ease, OutQuad.
 using System;
 using System.Collections.Generic;
 using DG.Tweening.Core;
