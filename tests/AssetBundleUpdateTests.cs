@@ -12,7 +12,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 20: asset hot update. AssetBundleManager.CheckUpdateList against a copy of stubs/server served
+/// Asset hot update: AssetBundleManager.CheckUpdateList against a copy of stubs/server served
 /// from the test on a loopback port, into a fresh persistent-data folder.
 /// </summary>
 [Collection("Engine")]

@@ -1,4 +1,4 @@
-// Jobs 11-18: ShowTip's public calls, run as a caller runs them, against the module views that
+// ShowTip's public calls, run as a caller runs them, against the module views that
 // ShowTipViews builds (once per process, as a scene load would).
 using System;
 using System.Collections.Generic;
