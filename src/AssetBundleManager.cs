@@ -62,7 +62,7 @@ public class AssetBundleManager : SingleFramework<AssetBundleManager>
         {
             if (res != null && res.IsSuccess && !string.IsNullOrEmpty(res.DataAsText))
             {
-                this.lstAssetBundleItemInfo = JsonMapper.ToObject<List<AssetBundleItemInfo>>(res.DataAsText.ToString());
+                this.lstAssetBundleItemInfo = JsonMapper.ToObject<List<AssetBundleItemInfo>>(res.DataAsText);
                 this.queuePathWaitingDownload = new Queue<string>();
                 if (!File.Exists(localPathUpdateList))
                 {

@@ -25,12 +25,12 @@ public class AudioControl : SingleFramework<AudioControl> {
 
     public void Switch_Common_Audio(string _strAudioType, float volumeScale = 1) {
         if (dicAudios.ContainsKey(_strAudioType))
-            audio_common.PlayOneShot(dicAudios[_strAudioType.ToString()], volumeScale);
+            audio_common.PlayOneShot(dicAudios[_strAudioType], volumeScale);
     }
 
     public void Switch_Common2_Audio(string _strAudioType, float volumeScale = 1) {
         if (dicAudios.ContainsKey(_strAudioType))
-            audio_common2.PlayOneShot(dicAudios[_strAudioType.ToString()], volumeScale);
+            audio_common2.PlayOneShot(dicAudios[_strAudioType], volumeScale);
     }
 
 }

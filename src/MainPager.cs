@@ -366,7 +366,7 @@ public class MainPager : BasePager<MainPager>
         int circleNum = 15;
         for (int i = 0; i < circleNum; i++)
         {
-            _Text_Timer.text = (15 - i).ToString();
+            _Text_Timer.text = (circleNum - i).ToString();
             yield return new WaitForSeconds(1f);
         }
 

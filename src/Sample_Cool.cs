@@ -32,9 +32,8 @@ public class Sample_Cool : Sprites_Cool<Sample_Cool>
                 {
                     for (int index = 0; index < assetBundleRequest.allAssets.Length; index++)
                     {
-                        int arrayIndex = index;
                         string spriteName = assetBundleRequest.allAssets[index].name;
-                        _Sprite sp = new _Sprite(arrayIndex, spriteName, assetBundleRequest.allAssets[index] as Sprite);
+                        _Sprite sp = new _Sprite(index, spriteName, assetBundleRequest.allAssets[index] as Sprite);
                         this.dicSprites.Add(spriteName, sp);
                     }
                     this.coroutineInfo.coroutineState = CoroutineState.Over;

@@ -18,12 +18,12 @@ public class ShaderMounter : SingleFramework<ShaderMounter>
                 return CustomShaders[i];
             }
         }
-        Shader tmep = _GetShaderWithSystem(shaderName);
+        Shader shader = _GetShaderWithSystem(shaderName);
         // If the system lookup finds nothing, or returns the shader Unity substitutes for a broken
         // one, the first preloaded shader is used instead.
-        if (tmep == null || tmep.name == "Hidden/InternalErrorShader")
-            tmep = CustomShaders[0];
-        return tmep;
+        if (shader == null || shader.name == "Hidden/InternalErrorShader")
+            shader = CustomShaders[0];
+        return shader;
     }
     //通过系统api中的Find方法来获取Shader
     public Shader _GetShaderWithSystem(string shaderName)
